@@ -103,20 +103,22 @@ int SteamSDKWrapper_IsAchievementUnlocked(const char *name, int *achieved)
 
 int SteamSDKWrapper_IsCloudEnabled(void) { return g_appId > 0; }
 
+/* Whether the app is started and its cloud file exists; st is filled when it does. */
+static int statRemote(const char *fileName, struct stat *st)
+{
+    return g_appId && stat(appPath("remote", fileName), st) == 0;
+}
+
 int SteamSDKWrapper_GetFileSize(const char *fileName)
 {
     struct stat st;
-    if (!g_appId || stat(appPath("remote", fileName), &st) != 0)
-        return 0;
-    return (int)st.st_size;
+    return statRemote(fileName, &st) ? (int)st.st_size : 0;
 }
 
 long long SteamSDKWrapper_GetTimestamp(const char *fileName)
 {
     struct stat st;
-    if (!g_appId || stat(appPath("remote", fileName), &st) != 0)
-        return 0;
-    return (long long)st.st_mtime;
+    return statRemote(fileName, &st) ? (long long)st.st_mtime : 0;
 }
 
 int SteamSDKWrapper_WriteFile(const char *fileName, const void *pData, int byteCount)
