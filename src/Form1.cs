@@ -113,10 +113,9 @@ namespace SteamWorksWrapper
         {
             SWManager sw = SWManager.instance();
 
-            bool bSuccess = false;
             // No relaunch through the client and no CEG, so only the plain start-up path runs; the
             // id goes straight to init.
-            bSuccess = sw.init(false, false, 241600);
+            bool bSuccess = sw.init(false, false, 241600);
 
             // Asks the native library again, because init also returns true when start-up had
             // already happened.
