@@ -113,7 +113,7 @@ namespace SteamWorksWrapper
         {
             if (m_initCalled)
             {
-                return (SteamSDKWrapper_IsSteamInited());
+                return SteamSDKWrapper_IsSteamInited();
             }
             return false;
         }
@@ -239,7 +239,6 @@ namespace SteamWorksWrapper
         public static extern bool SteamSDKWrapper_DeleteFile([In][MarshalAs(UnmanagedType.LPStr)] string fileName);
 
         [DllImport(NativeWrapperLib, EntryPoint = "SteamSDKWrapper_GetUserDataFolder", CallingConvention = CallingConvention.Cdecl)]
-        /* IntPtr */
         public static extern IntPtr INTERNAL_GetUserDataFolder();
 
         /// <summary>
