@@ -15,14 +15,14 @@ namespace SteamWorksWrapper.Tests
     /// ends with shutdown.
     /// </summary>
     [Collection("Steam")]
-    public class JobTests : IDisposable
+    public class SteamWorksWrapperTests : IDisposable
     {
         const int AppId = 241600;
         readonly string m_oldDir = Directory.GetCurrentDirectory();
         readonly string m_dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         readonly SWManager sw = SWManager.instance();
 
-        public JobTests()
+        public SteamWorksWrapperTests()
         {
             Directory.CreateDirectory(m_dir);
             Directory.SetCurrentDirectory(m_dir);
